@@ -1,0 +1,8 @@
+namespace AirlineManager.Desktop {
+
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}
