@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -291,7 +292,7 @@ public static class ActivationService
         };
     }
 
-    private static string? ReadLicense()
+    internal static string? ReadLicense()
     {
         try
         {
@@ -326,7 +327,7 @@ public static class ActivationService
         }
     }
 
-    private static string? Str(JsonElement element, string name) =>
+    internal static string? Str(JsonElement element, string name) =>
         element.ValueKind == JsonValueKind.Object
         && element.TryGetProperty(name, out JsonElement value) && value.ValueKind == JsonValueKind.String
             ? value.GetString() : null;

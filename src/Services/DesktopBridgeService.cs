@@ -139,13 +139,13 @@ namespace AirlineManager.Desktop.Services
                         await PostAsync(new
                         {
                             type = "referral-info",
-                            token = referral.Token,
-                            link = referral.Link,
-                            available = referral.Available,
+                            result = referral.Result,
+                            code = referral.Code,
                             credited = referral.Credited,
-                            used = referral.Used,
-                            reward = referral.Reward,
-                            error = referral.Error
+                            pending = referral.Pending,
+                            renewals = referral.Renewals,
+                            bars = referral.Bars,
+                            licenseId = referral.LicenseId
                         });
                         break;
                     case "save-support-report":
