@@ -38,7 +38,7 @@ public sealed class PackedWebApp
 
     /// <summary>The bytes of an entry such as "js/app.js", or null when the pack has none.</summary>
     public byte[]? Read(string relative)
-        => _entries.TryGetValue(relative.Replace('\\', '/'), out byte[]? bytes) ? bytes : null;
+        => _entries.TryGetValue(relative, out byte[]? bytes) ? bytes : null;
 
     /// <summary>The Content-Type value by extension; text types carry charset=utf-8.</summary>
     public static string ContentType(string relative)
