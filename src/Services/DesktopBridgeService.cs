@@ -535,7 +535,7 @@ namespace AirlineManager.Desktop.Services
                     return;
                 }
                 await _database.SaveGameAsync("autosave", json, null);
-                await PostAsync(new { type = "save-completed", savedAt = DateTimeOffset.UtcNow });
+                await PostAsync(new { type = "save-completed", revision, savedAt = DateTimeOffset.UtcNow });
             }
             finally { _saveLock.Release(); }
         }
