@@ -283,7 +283,10 @@ public partial class SaveManagerWindow : Window
         var json = await _database.LoadGameAsync(slot.SlotId);
         if (json == null) return;
         // WriteAllTextAsync replaces an existing file and writes UTF-8 without a byte order mark.
-        await File.WriteAllTextAsync(dialog.FileName, json);
+        // A failed write, such as a folder without write permission or a file locked by another
+        // program, is shown as a message box like a failed import.
+        try { await File.WriteAllTextAsync(dialog.FileName, json); }
+        catch (Exception ex) { MessageBox.Show(StoredTextConverter.Translate(ex.Message, _language), dialog.Title, MessageBoxButton.OK, MessageBoxImage.Error); return; }
         // Shows the full path as picked in the dialog.
         StatusText.Text = L("Exportiert: " + dialog.FileName, "Exported: " + dialog.FileName, "Exportado: " + dialog.FileName, "Exporté : " + dialog.FileName, "Exportado: " + dialog.FileName, "Diekspor: " + dialog.FileName, "Esportato: " + dialog.FileName, "エクスポートしました: " + dialog.FileName, "Экспортировано: " + dialog.FileName, "Dışa aktarıldı: " + dialog.FileName, "已导出：" + dialog.FileName, "Exportado: " + dialog.FileName, "내보냄: " + dialog.FileName, "Wyeksportowano: " + dialog.FileName, "已匯出：" + dialog.FileName, "Експортовано: " + dialog.FileName, "تم التصدير: " + dialog.FileName, "निर्यात किया गया: " + dialog.FileName, "রপ্তানি করা হয়েছে: " + dialog.FileName, "برآمد ہو گیا: " + dialog.FileName, "निर्यात झाले: " + dialog.FileName, "Đã xuất: " + dialog.FileName, "ఎగుమతి అయింది: " + dialog.FileName, "An fitar: " + dialog.FileName, "Imehamishwa: " + dialog.FileName, "Na-export: " + dialog.FileName, "ஏற்றுமதி செய்யப்பட்டது: " + dialog.FileName, "برآمد ہو گئی: " + dialog.FileName, "Exportat: " + dialog.FileName, "Εξήχθη: " + dialog.FileName, "ส่งออกแล้ว: " + dialog.FileName);
     }
