@@ -162,9 +162,13 @@ public partial class SaveManagerWindow : Window
     private async Task RefreshBackupsAsync(string? slotId)
     {
         // A null or blank id skips the database call and shows an empty list.
-        BackupsGrid.ItemsSource = string.IsNullOrWhiteSpace(slotId)
+        var backups = string.IsNullOrWhiteSpace(slotId)
             ? Array.Empty<SaveBackupSummary>()
             : await _database.ListBackupsAsync(slotId);
+        // A query for a slot that is no longer selected, because another slot was picked while it
+        // ran, leaves the list to the newer query.
+        if ((SlotsGrid.SelectedItem as SaveSlotSummary)?.SlotId != slotId) return;
+        BackupsGrid.ItemsSource = backups;
     }
 
     private async void SlotsGrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
