@@ -111,13 +111,13 @@ public sealed class DatabaseService
             await insert.ExecuteNonQueryAsync();
         }
 
-        await using (var insert = connection.CreateCommand())
+        await using (var prune = connection.CreateCommand())
         {
-            insert.Transaction = transaction;
+            prune.Transaction = transaction;
             // This keeps the highest game days, not the most recent writes, so a row just inserted
             // is removed at once if keep higher days already exist. Example: with keep 30 and days
             // 1 to 31, day 1 is deleted.
-            insert.CommandText = """
+            prune.CommandText = """
                 DELETE FROM day_history
                 WHERE slot_id = $slot
                   AND game_day NOT IN (
@@ -127,10 +127,10 @@ public sealed class DatabaseService
                     LIMIT $keep
                   );
                 """;
-            insert.Parameters.AddWithValue("$slot", slotId);
+            prune.Parameters.AddWithValue("$slot", slotId);
             // A keep of zero or less still keeps the highest day.
-            insert.Parameters.AddWithValue("$keep", Math.Max(1, keep));
-            await insert.ExecuteNonQueryAsync();
+            prune.Parameters.AddWithValue("$keep", Math.Max(1, keep));
+            await prune.ExecuteNonQueryAsync();
         }
 
         await transaction.CommitAsync();
@@ -501,12 +501,12 @@ public sealed class DatabaseService
             await backups.ExecuteNonQueryAsync();
         }
 
-        await using (var backups = connection.CreateCommand())
+        await using (var slot = connection.CreateCommand())
         {
-            backups.Transaction = transaction;
-            backups.CommandText = "DELETE FROM save_slots WHERE slot_id = $slot;";
-            backups.Parameters.AddWithValue("$slot", slotId);
-            await backups.ExecuteNonQueryAsync();
+            slot.Transaction = transaction;
+            slot.CommandText = "DELETE FROM save_slots WHERE slot_id = $slot;";
+            slot.Parameters.AddWithValue("$slot", slotId);
+            await slot.ExecuteNonQueryAsync();
         }
 
         await transaction.CommitAsync();
